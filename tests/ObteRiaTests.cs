@@ -62,6 +62,19 @@ namespace Tests
             packet = program(0x170, image, 0x70, 56, 1, 0x100, 0x80, out status, out address, out index);
             Assert.Equal(1, status);
             Assert.Equal(0x05, packet[1]);
+
+            // 2 bytes per address: 0x40 addresses of FF FF FF 00 fill, 8 data bytes at byte offset 0x40.
+            image = FormatHex(":0800400012345600789ABC004E\n:00000001FF\n", 0, 0x40, 2);
+            program(0, image, 0, 56, 2, 0, 0x40, out status, out address, out index);
+            Assert.Equal(1, status);
+            Assert.Equal(28, address);
+            packet = program(address, image, index, 56, 2, 0, 0x40, out status, out address, out index);
+            Assert.Equal(0, status);
+            Assert.Equal(new byte[] { 0xFF, 0x00, 0x12, 0x34, 0x56, 0x00, 0x78, 0x9A, 0xBC, 0x00, 0xFF }, Slice(packet, 15, 11));
+            packet = program(address, image, index, 56, 2, 0, 0x40, out status, out address, out index);
+            Assert.Equal(1, status);
+            Assert.Equal(0x05, packet[1]);
+            Assert.Equal(64, address);
         }
 
         internal static byte[] Slice(byte[] data, int start, int count)

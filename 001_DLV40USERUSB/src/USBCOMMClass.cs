@@ -2734,10 +2734,7 @@ namespace DLV40_USER_USB
 
                 write_buffer[j + 9] = program_data[program_data_index];
                 program_data_index = program_data_index + 1;
-                // The blank check reads program_data at address - MemReg_Address, not at
-                // program_data_index. Both advance together only when one array byte maps to one
-                // address.
-                if (program_data[address - MemReg_Address] != 0XFF)
+                if (program_data[program_data_index - 1] != 0XFF)
                 {
                     // With two bytes per address, the check is decided by address parity and
                     // wrkPAS, the byte position within the current address.

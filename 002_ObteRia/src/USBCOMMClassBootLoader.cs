@@ -167,7 +167,7 @@ namespace ObteRia
                 program_data_index++;
 
                 //3.  To avoid trying to program a hole. Write anyway to last address...
-                if (program_data[address - MemReg_Address] != 0xFF)
+                if (program_data[program_data_index - 1] != 0xFF)
                     if (bytesPerAddress != 2 || address % 2 == 0 || packetDataWriteCount != 2)
                         paddingFlag = false;
                 // 4. actualy address++ will be performed during 2 bytes packet
