@@ -391,10 +391,7 @@ namespace Tests
         [Fact]
         public void Job17_Helpers()
         {
-            Assert.Equal(7, AddClass.Add(3, 4));
-            Assert.Equal(-12, MultiplyClass.Muliply(3, -4));
-            Assert.Equal(31, Sub.StringToHex("1F"));
-            Assert.Equal(0xabcdef, Sub.StringToHex("abcdef"));
+            ObteRiaTests.CheckHelpers(AddClass.Add, MultiplyClass.Muliply, Sub.StringToHex);
         }
     }
 }

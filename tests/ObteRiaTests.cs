@@ -139,13 +139,19 @@ namespace Tests
             Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0x00, 0xFF, 0xFF, 0xFF, 0x00 }, Slice(image, 0, 8));
         }
 
+        internal static void CheckHelpers(Func<long, long, long> add, Func<long, long, long> multiply, Func<string, long> stringToHex)
+        {
+            Assert.Equal(7, add(3, 4));
+            Assert.Equal(-12, multiply(3, -4));
+            Assert.Equal(31, stringToHex("1F"));
+            Assert.Equal(2808, stringToHex("0AF8"));
+            Assert.Equal(0xabcdef, stringToHex("abcdef"));
+        }
+
         [Fact]
         public void Job21_Helpers()
         {
-            Assert.Equal(7, AddClass.Add(3, 4));
-            Assert.Equal(-12, MultiplyClass.Muliply(3, -4));
-            Assert.Equal(2808, Sub.StringToHex("0AF8"));
-            Assert.Equal(0xabcdef, Sub.StringToHex("abcdef"));
+            CheckHelpers(AddClass.Add, MultiplyClass.Muliply, Sub.StringToHex);
         }
     }
 }
