@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using ObteRia;
 using Xunit;
 
@@ -127,15 +128,20 @@ namespace Tests
             Assert.Equal(new byte[] { 1, 2, 3, 4, 0xFF }, Slice(image, 0, 5));
             Assert.Equal(new byte[] { 0xAA, 0xBB }, Slice(image, 0xFFF0, 2));
             Assert.Equal(0xFF, image[0x10]);
+
+            // A record of 255 data bytes, the most a record holds.
+            Task<byte[]> longRecord = Task.Run(() => FormatHex(":FF000000" + new string('0', 510) + "01\n:00000001FF\n", 0, 0x100, 1));
+            Assert.True(longRecord.Wait(10000));
+            Assert.Equal(new byte[] { 0x00, 0xFF }, Slice(longRecord.Result, 0xFE, 2));
         }
 
         [Fact]
         public void Job20_BadChecksumStopsRecordsAndTwoByteFill()
         {
-            byte[] image = FormatHex(":0100000011EE\n:0100010022DD\n:0100020033CA\n:00000001FF\n", 0, 4, 1);
-            Assert.Equal(new byte[] { 0x11, 0xFF, 0xFF, 0xFF }, Slice(image, 0, 4));
+            // The second record's checksum is wrong: the file is refused, not returned in part.
+            Assert.Throws<InvalidDataException>(() => FormatHex(":0100000011EE\n:0100010022DD\n:0100020033CA\n:00000001FF\n", 0, 4, 1));
 
-            image = FormatHex(":00000001FF\n", 0, 4, 2);
+            byte[] image = FormatHex(":00000001FF\n", 0, 4, 2);
             Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0x00, 0xFF, 0xFF, 0xFF, 0x00 }, Slice(image, 0, 8));
         }
 
@@ -146,6 +152,11 @@ namespace Tests
             Assert.Equal(31, stringToHex("1F"));
             Assert.Equal(2808, stringToHex("0AF8"));
             Assert.Equal(0xabcdef, stringToHex("abcdef"));
+            Assert.Throws<FormatException>(() => stringToHex("0x1F"));
+            Assert.Throws<FormatException>(() => stringToHex("-1"));
+            Task<long> longText = Task.Run(() => stringToHex(new string('0', 300) + "1"));
+            Assert.True(longText.Wait(10000));
+            Assert.Equal(1, longText.Result);
         }
 
         [Fact]

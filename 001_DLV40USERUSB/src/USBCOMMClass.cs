@@ -319,7 +319,7 @@ namespace DLV40_USER_USB
         }
 
         /// <summary>
-        /// Reads [2] entries from [3] on and skips entries that are 0XFF. Skipped entries leave a
+        /// Reads [2] entries, at most 20, from [3] on and skips 0XFF entries. Skipped entries leave a
         /// 0XFF gap at the same index, so the table is not packed, and num_active_modules counts
         /// only real IDs.
         /// </summary>
@@ -337,7 +337,7 @@ namespace DLV40_USER_USB
             if (INBuffer[1] == 0XA3)
             {
                 // [1] Get ALL Active Modules through USB commands
-                for (i = 0; i < INBuffer[2]; i++)
+                for (i = 0; i < INBuffer[2] && i < 20; i++)
                 {
                     if (INBuffer[3 + i] != 0XFF)
                     {

@@ -59,7 +59,8 @@ namespace ObteRia
                 if (textLine.Length > 0)
                 {
                     // A line without ':' is flagged and not parsed further into the image; the
-                    // flag is never cleared, so every later line is skipped too.
+                    // flag is never cleared, so every later line is skipped too, and the file is
+                    // refused at the end.
                     if (textLine[0] != ':')
                         checksumError = true;
                     else
@@ -86,7 +87,7 @@ namespace ObteRia
 
                     // Sums the count, two address bytes, the type and the data bytes, i.e. count +
                     // 4 bytes.
-                    for (byte k = 0; k < number_of_data_bytes + 4; k++)
+                    for (int k = 0; k < number_of_data_bytes + 4; k++)
                         sum_of_all_bytes += Sub.StringToHex(textLine.Substring(k * 2, 2));
                     // The checksum is calculated by summing the values of all hexadecimal pairs
                     //  following the start code, and then creating the two's complement
@@ -102,7 +103,7 @@ namespace ObteRia
                     }
 
                     // After the first bad line, no later record is applied, including the End Of
-                    // File record.
+                    // File record, and the file is refused at the end.
                     if (!checksumError)
                         switch (type_of_record)
                         {
@@ -153,6 +154,9 @@ namespace ObteRia
                 if (endOfFile)
                     break;
             }
+
+            if (checksumError)
+                throw new InvalidDataException("Intel HEX file has a bad line or checksum");
 
             return finalProgramBytesArray;
         }

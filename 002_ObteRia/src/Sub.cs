@@ -17,9 +17,7 @@ namespace ObteRia
         {
             long total = 0;
             long factor = 1;	// binary 0001
-            // The loop counter is a byte, so strings longer than 255 characters never end the
-            // loop.
-            for (byte i = 0; i < s.Length; i++)	// count each character
+            for (int i = 0; i < s.Length; i++)	// count each character
             {
                 char digit = s[s.Length - 1 - i];
                 if ((digit >= 'A') && (digit <= 'F'))
@@ -30,11 +28,14 @@ namespace ObteRia
                 {
                     digit = Convert.ToChar(10 + (Convert.ToInt16(digit) - 97));	// 97 = ASCII 'a'
                 }
+                else if ((digit >= '0') && (digit <= '9'))
+                {
+                    digit = Convert.ToChar(Convert.ToInt16(digit) - 48);	// 48 = ASCII '0'
+                }
                 else
                 {
-                    // Any character outside the hex ranges is not rejected and adds its offset
-                    // from '0' as a digit value.
-                    digit = Convert.ToChar(Convert.ToInt16(digit) - 48);	// 48 = ASCII '0'
+                    // Any character outside the hex ranges is not a hex digit.
+                    throw new FormatException("Not a hex digit: '" + digit + "'");
                 }
                 total += digit * factor;
                 // Each step left multiplies the weight by 16, e.g. "0AF8" = 8 + 15*16 + 10*256 =
