@@ -1099,9 +1099,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE STRINGS LIMITS
             CommandBuffer[1] = 0X81;
             CommandBuffer[2] = String_ID;
-            // Convert.ToByte of a Byte value cannot fail, because the range was already narrowed
-            // by the cast above.
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1145,7 +1143,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE STRING INFO
             CommandBuffer[1] = 0X84;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1172,7 +1170,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE DISCHARGE STRING INFO
             CommandBuffer[1] = 0X97;
             CommandBuffer[2] = 0X01;
-            CommandBuffer[3] = System.Convert.ToByte(String_ID);
+            CommandBuffer[3] = String_ID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1326,7 +1324,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE STRING STATS
             CommandBuffer[1] = 0X87;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1585,7 +1583,7 @@ namespace DLV40_USER_USB
             // [1] SEND ONE STRINGS FILE NAME
             CommandBuffer[1] = 0X90;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (int i = 0; i < Filename.Length && i < 60; i++)
             {
@@ -1597,7 +1595,7 @@ namespace DLV40_USER_USB
             // fills [15..64] with 0XFF. Names of 60 or more characters get no terminator.
             for (int i = 4 + Filename.Length + 1; i < 65; i++)
             {
-                CommandBuffer[i] = (Byte)(0XFF);
+                CommandBuffer[i] = 0XFF;
             }
 
             return (CommandBuffer);
@@ -1648,7 +1646,7 @@ namespace DLV40_USER_USB
             // [1] SEND ONE STRING LIMITS
             CommandBuffer[1] = 0X85;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
 
             // Strings shorter than the indexes used below throw IndexOutOfRangeException. Only the
@@ -1762,7 +1760,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE STRING FILE NAME
             CommandBuffer[1] = 0X91;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1786,7 +1784,6 @@ namespace DLV40_USER_USB
             string fname_temp = "";
             string fname;
             Filename = "";
-            ASCIIEncoding vAscii = new ASCIIEncoding();
             char wrk_char;
             string lastch4;
 
@@ -1858,7 +1855,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE STRING DATA FILE
             CommandBuffer[1] = 0X92;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1887,7 +1884,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE DISCHARGE DATA FILE
             CommandBuffer[1] = 0X96;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1922,7 +1919,7 @@ namespace DLV40_USER_USB
             // [6] QUERY ONE STRING CDF FILE
             CommandBuffer[1] = 0X86;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -1983,7 +1980,7 @@ namespace DLV40_USER_USB
             // [1] ERASE ONE STRING
             CommandBuffer[1] = 0X89;
             CommandBuffer[2] = String_ID;
-            CommandBuffer[3] = System.Convert.ToByte(String_modID);
+            CommandBuffer[3] = String_modID;
 
             for (uint i = 4; i < 65; i++)
             {
@@ -2028,7 +2025,6 @@ namespace DLV40_USER_USB
         {
             Int32 tx_linecount = 0;
             char ch;
-            ASCIIEncoding vAscii = new ASCIIEncoding();
 
             if (INBuffer[1] == 0X86)
             {
@@ -2079,7 +2075,6 @@ namespace DLV40_USER_USB
         {
             Int32 tx_linecount = 0;
             char ch;
-            ASCIIEncoding vAscii = new ASCIIEncoding();
 
             if (INBuffer[1] == 0X92)
             {
@@ -2123,7 +2118,6 @@ namespace DLV40_USER_USB
         {
             Int32 tx_linecount = 0;
             char ch;
-            ASCIIEncoding vAscii = new ASCIIEncoding();
 
             if (INBuffer[1] == 0X96)
             {
@@ -2656,30 +2650,27 @@ namespace DLV40_USER_USB
         /// </summary>
         static public Int32 GetQueryDeviceResults(Byte[] INBuffer, out Byte bytesPerPacket, out Byte MemReg_Type, out Int64 MemReg_Address, out Int64 MemReg_Size)
         {
-            Byte[] ascii_temp4 = new Byte[4];
-            Byte[] ascii_temp4B = new Byte[4];
-            Byte ascii_temp1 = 0;
+            Byte[] address_bytes = new Byte[4];
+            Byte[] size_bytes = new Byte[4];
 
-            ascii_temp1 = INBuffer[2];
-            bytesPerPacket = ascii_temp1;
+            bytesPerPacket = INBuffer[2];
 
-            ascii_temp1 = INBuffer[4];
-            MemReg_Type = ascii_temp1;
+            MemReg_Type = INBuffer[4];
 
-            ascii_temp4[0] = INBuffer[5];
-            ascii_temp4[1] = INBuffer[6];
-            ascii_temp4[2] = INBuffer[7];
-            ascii_temp4[3] = INBuffer[8];
+            address_bytes[0] = INBuffer[5];
+            address_bytes[1] = INBuffer[6];
+            address_bytes[2] = INBuffer[7];
+            address_bytes[3] = INBuffer[8];
 
-            ascii_temp4B[0] = INBuffer[9];
-            ascii_temp4B[1] = INBuffer[10];
-            ascii_temp4B[2] = INBuffer[11];
-            ascii_temp4B[3] = INBuffer[12];
+            size_bytes[0] = INBuffer[9];
+            size_bytes[1] = INBuffer[10];
+            size_bytes[2] = INBuffer[11];
+            size_bytes[3] = INBuffer[12];
 
             // Both four-byte fields are read in machine byte order, which is little-endian on x86
             // and x64. Bytes 00 10 00 00 give 0x1000 = 4096.
-            MemReg_Address = BitConverter.ToInt32(ascii_temp4, 0);
-            MemReg_Size = BitConverter.ToInt32(ascii_temp4B, 0);
+            MemReg_Address = BitConverter.ToInt32(address_bytes, 0);
+            MemReg_Size = BitConverter.ToInt32(size_bytes, 0);
             return (1);
         }
 
@@ -2695,30 +2686,29 @@ namespace DLV40_USER_USB
         static public Byte[] GetProgramPicBuffer(Int64 address, Byte[] program_data, Int64 program_data_index, Int64 bytesPerPacket, Byte bytesPerAddress, Int64 MemReg_Address, Int64 MemReg_Size, out Byte programming_status, out Int64 new_address, out Int64 new_program_data_index)
         {
             Byte[] write_buffer = new Byte[65];
-            Byte[] ascii_temp4 = new Byte[4];
-            Byte wrkPAS = 1;
+            Byte[] address_bytes;
+            Byte byte_in_address = 1;
             // Byte [1] is 5 for an ordinary data packet. It becomes 6 only for the packet that
             // reaches the end of the region.
-            Byte status_program_data = 5;
-            Byte status_program_end = 6;
-            // detected_write starts true and is cleared by any checked byte that is not 0XFF. If
+            Byte program_command = 5;
+            Byte end_program_command = 6;
+            // blank_packet starts true and is cleared by any checked byte that is not 0XFF. If
             // it is still true at the end, the whole packet is blank and the caller sees status 1.
-            Boolean detected_write = true;
-            Boolean exit_flag = false;
-            Boolean no_buffer_write = false;
+            Boolean blank_packet = true;
+            Boolean region_end = false;
             Byte j;
 
 
             programming_status = 0;
 
             write_buffer[0] = 0X00;
-            write_buffer[1] = status_program_data;
+            write_buffer[1] = program_command;
             // [2] ADDRESS
-            ascii_temp4 = BitConverter.GetBytes(address);
-            write_buffer[2] = ascii_temp4[0];
-            write_buffer[3] = ascii_temp4[1];
-            write_buffer[4] = ascii_temp4[2];
-            write_buffer[5] = ascii_temp4[3];
+            address_bytes = BitConverter.GetBytes(address);
+            write_buffer[2] = address_bytes[0];
+            write_buffer[3] = address_bytes[1];
+            write_buffer[4] = address_bytes[2];
+            write_buffer[5] = address_bytes[3];
 
             for (Byte i = 6; i < 65; i++)
             {
@@ -2737,37 +2727,37 @@ namespace DLV40_USER_USB
                 if (program_data[program_data_index - 1] != 0XFF)
                 {
                     // With two bytes per address, the check is decided by address parity and
-                    // wrkPAS, the byte position within the current address.
+                    // byte_in_address, the byte position within the current address.
                     if (bytesPerAddress == 2)
                     {
                         if ((address % 2) != 0)
                         {
-                            if (wrkPAS != 2)
+                            if (byte_in_address != 2)
                             {
-                                detected_write = false;
+                                blank_packet = false;
                             }
                         }
                         else
                         {
                             //high byte
-                            detected_write = false;
+                            blank_packet = false;
                         }
                     }
                     else
                     {
-                        detected_write = false;
+                        blank_packet = false;
                     }
                 }
                 // address advances once every bytesPerAddress data bytes. With bytesPerAddress =
                 // 2, eight data bytes move address forward by 4.
-                if (wrkPAS == bytesPerAddress)
+                if (byte_in_address == bytesPerAddress)
                 {
                     address = address + 1;
-                    wrkPAS = 1;
+                    byte_in_address = 1;
                 }
                 else
                 {
-                    wrkPAS = (Byte)(wrkPAS + 1);
+                    byte_in_address = (Byte)(byte_in_address + 1);
                 }
                 // Reaching the region end stops the packet early. The bytes already placed are
                 // moved to the tail of the buffer so that they finish at byte [64].
@@ -2790,7 +2780,7 @@ namespace DLV40_USER_USB
                             write_buffer[65 - k - 1] = 0X00;
                         }
                     }
-                    no_buffer_write = true;
+                    region_end = true;
                     break;
                 }
 
@@ -2800,13 +2790,13 @@ namespace DLV40_USER_USB
             write_buffer[6] = j;
 
 
-            if (detected_write == false)
+            if (blank_packet == false)
             {
                 // The end marker is set only when the packet is both cut short and not blank. A
                 // blank final packet returns status 1 instead.
-                if (no_buffer_write == true)
+                if (region_end == true)
                 {
-                    write_buffer[1] = status_program_end;
+                    write_buffer[1] = end_program_command;
                     programming_status = 255;
                 }
                 new_address = address;
