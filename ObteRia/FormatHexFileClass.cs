@@ -69,7 +69,6 @@ namespace ObteRia
                     long number_of_data_bytes = Sub.StringToHex(
                         textLine.Substring(0, 2));
 
-                    string data_offset = textLine.Substring(2, 4);
                     long data_offset_long = Sub.StringToHex(
                         textLine.Substring(2, 4));
 

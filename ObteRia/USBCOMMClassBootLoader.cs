@@ -82,29 +82,26 @@ namespace ObteRia
                                             out long MemReg_Address,
                                             out long MemReg_Size)
         {
-            byte[] byteArray32bit_1 = new byte[4];
-            byte[] byteArray32bit_2 = new byte[4];
-            byte _data = 0;
-            // 1. 
-            _data = INBuffer[2];
-            bytesPerPacket = _data;
+            byte[] addressBytes = new byte[4];
+            byte[] sizeBytes = new byte[4];
 
-            _data = INBuffer[4];
-            MemReg_Type = _data;
+            bytesPerPacket = INBuffer[2];
 
-            byteArray32bit_1[0] = INBuffer[5];
-            byteArray32bit_1[1] = INBuffer[6];
-            byteArray32bit_1[2] = INBuffer[7];
-            byteArray32bit_1[3] = INBuffer[8];
+            MemReg_Type = INBuffer[4];
 
-            byteArray32bit_2[0] = INBuffer[9];
-            byteArray32bit_2[1] = INBuffer[10];
-            byteArray32bit_2[2] = INBuffer[11];
-            byteArray32bit_2[3] = INBuffer[12];
+            addressBytes[0] = INBuffer[5];
+            addressBytes[1] = INBuffer[6];
+            addressBytes[2] = INBuffer[7];
+            addressBytes[3] = INBuffer[8];
+
+            sizeBytes[0] = INBuffer[9];
+            sizeBytes[1] = INBuffer[10];
+            sizeBytes[2] = INBuffer[11];
+            sizeBytes[3] = INBuffer[12];
 
             // ToInt32 is signed, so a value with the top bit set becomes a negative long.
-            MemReg_Address = BitConverter.ToInt32(byteArray32bit_1, 0);
-            MemReg_Size = BitConverter.ToInt32(byteArray32bit_2, 0);
+            MemReg_Address = BitConverter.ToInt32(addressBytes, 0);
+            MemReg_Size = BitConverter.ToInt32(sizeBytes, 0);
             return 1;
         }
 
@@ -127,9 +124,9 @@ namespace ObteRia
             // 1. Data packet will have 65 bytes
             //    64 bytes of data and 1 byte of leading report number (useless)
             byte[] buffer = new byte[65];
-            // Replaced by GetBytes below, which yields 8 bytes for a long; only the low 4 go into
-            // the packet.
-            byte[] temp = new byte[4];
+            // Set by GetBytes below, which yields 8 bytes for a long; only the low 4 go into the
+            // packet.
+            byte[] addressBytes;
 
             // Counts the bytes placed for the current device address, from 1 to bytesPerAddress.
             byte packetDataWriteCount = 1;
@@ -147,14 +144,14 @@ namespace ObteRia
             buffer[1] = PROGRAM_COMMAND;//0x05: COMMAND FOR PROGRAMMING, can be modified later to signal
             // End of File
 
-            temp = BitConverter.GetBytes(address);
-            buffer[2] = temp[0];
-            buffer[3] = temp[1];
-            buffer[4] = temp[2];
-            buffer[5] = temp[3];
+            addressBytes = BitConverter.GetBytes(address);
+            buffer[2] = addressBytes[0];
+            buffer[3] = addressBytes[1];
+            buffer[4] = addressBytes[2];
+            buffer[5] = addressBytes[3];
 
             for (i = 6; i < 65; i++) // Set the rest of the packet to zero, so programmer will not find
-                buffer[i] = (byte)0x00;   //   unecessary data because it still uses the local unchanged
+                buffer[i] = 0x00;   //   unecessary data because it still uses the local unchanged
             // buffer
             //===================== Management 
 
