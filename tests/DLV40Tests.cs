@@ -25,7 +25,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job01_DeviceCommandsAndFirmware()
+        public void DeviceCommandsAndFirmware()
         {
             Assert.Equal(new Byte[] { 0x00, 0x08, 0x00 }, ObteRiaTests.Slice(USBCOMMClass.GetResetDeviceCommand(), 0, 3));
             Assert.Equal(new Byte[] { 0x00, 0x02, 0x00 }, ObteRiaTests.Slice(USBCOMMClass.GetQueryDeviceCommand(), 0, 3));
@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job02_MiwiInfo()
+        public void MiwiInfo()
         {
             Assert.Equal(0x9F, USBCOMMClass.Get_DLV60_Miwi_Info_Command()[1]);
             Assert.Equal(new Byte[] { 0xA0, 5, 0xFF }, ObteRiaTests.Slice(USBCOMMClass.Get_One_Module_Miwi_Info_Command(5), 1, 3));
@@ -71,7 +71,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job03_ConnectionTable()
+        public void ConnectionTable()
         {
             Assert.Equal(new Byte[] { 0xA2, 4 }, ObteRiaTests.Slice(USBCOMMClass.Get_Remove_Module_from_Connection_Table_Command(4), 1, 2));
             Assert.Equal(0xA3, USBCOMMClass.GetAllActiveModulesfromDLV60_Command()[1]);
@@ -101,7 +101,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job04_ModuleButtons()
+        public void ModuleButtons()
         {
             Assert.Equal(0x9C, USBCOMMClass.GetIfModuleButtonsPushed()[1]);
             Byte last = 0;
@@ -115,7 +115,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job05_BroadcastAndUnicastMessages()
+        public void BroadcastAndUnicastMessages()
         {
             Assert.Equal(0x9D, USBCOMMClass.SendBroadcastMessage()[1]);
             Assert.Equal(0, USBCOMMClass.SendBroadcastMessageResult(Reply(0x9D, 0x00)));
@@ -132,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job06_UnicastReplies()
+        public void UnicastReplies()
         {
             Byte[] reply = Reply(0x9C, 0x02, 7, 0, 0x0C, 0x80, 0x00, 0x01);
             reply[27] = 0x01; reply[28] = 0x02;
@@ -162,7 +162,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job07_DateAndTime()
+        public void DateAndTime()
         {
             Byte[] sent = USBCOMMClass.SendDateTime("24", "07", "15", "09", "30");
             Assert.Equal("2407150930", Encoding.ASCII.GetString(sent, 2, 10));
@@ -180,7 +180,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job08_DeviceMode()
+        public void DeviceMode()
         {
             Assert.Equal(new Byte[] { 0x94, 0x00, 2, 0xFF }, ObteRiaTests.Slice(USBCOMMClass.Set_DeviceModeCommand(2), 1, 4));
             Assert.Equal(1, USBCOMMClass.Set_DeviceModeResults(Reply(0x94)));
@@ -199,7 +199,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job09_StringLimits()
+        public void StringLimits()
         {
             String vhi, vlo, sghi, sglo, thi, tlo;
             // String 10 is group 1: voltage limits only, without their points.
@@ -230,7 +230,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job10_StringInfo()
+        public void StringInfo()
         {
             Assert.Equal(new Byte[] { 0x84, 0, 5 }, ObteRiaTests.Slice(USBCOMMClass.GetOneStringInfoCommand(5), 1, 3));
             Assert.Equal(new Byte[] { 0x84, 1, 2 }, ObteRiaTests.Slice(USBCOMMClass.GetOneStringInfoCommand(10), 1, 3));
@@ -263,7 +263,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_StringStatistics()
+        public void StringStatistics()
         {
             Assert.Equal(new Byte[] { 0x87, 1, 0 }, ObteRiaTests.Slice(USBCOMMClass.GetOneStrStatsCommand(8), 1, 3));
             String vmax, vmaxc, vmin, vminc, vavg, vsum, sgmax, sgmaxc, sgmin, sgminc, sgavg, tmax, tmaxc, tmin, tminc, tavg;
@@ -287,7 +287,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job12_StringFileName()
+        public void StringFileName()
         {
             Byte[] sent = USBCOMMClass.SendOneFileNameCommand(10, "log1.adf");
             Assert.Equal(new Byte[] { 0x90, 1, 2 }, ObteRiaTests.Slice(sent, 1, 3));
@@ -311,7 +311,7 @@ namespace Tests
             out Int32 pages_out, out Int32 linecount_out, out String str_out, out String temp_out);
 
         [Fact]
-        public void Job13_FileTransfers()
+        public void FileTransfers()
         {
             Assert.Equal(new Byte[] { 0x92, 1, 2 }, ObteRiaTests.Slice(USBCOMMClass.GetOneUSBData_FileCommand(10), 1, 3));
             Assert.Equal(new Byte[] { 0x96, 0, 44 }, ObteRiaTests.Slice(USBCOMMClass.GetOneUSBDischargeData_FileCommand(300), 1, 3));
@@ -344,7 +344,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job14_Deleting()
+        public void Deleting()
         {
             Assert.Equal(new Byte[] { 0x89, 1, 0, 0xFF }, ObteRiaTests.Slice(USBCOMMClass.GetDeleteOneStrCommand(8), 1, 4));
             Assert.Equal(new Byte[] { 0x98, 0, 0, 0xFF }, ObteRiaTests.Slice(USBCOMMClass.GetDeleteDischargeTest(), 1, 4));
@@ -355,7 +355,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job15_DischargeTestSetup()
+        public void DischargeTestSetup()
         {
             Byte[] sent = USBCOMMClass.SetDischargeTestSetup(true, false, true, "0123.4", "14.500", "", "10.250",
                 "1.280", "1.100", "055.5", "", "", "1.150", "060.0", "010.0", "150.5", "");
@@ -382,14 +382,14 @@ namespace Tests
         }
 
         [Fact]
-        public void Job16_BootloaderInThisPart()
+        public void BootloaderInThisPart()
         {
             ObteRiaTests.CheckQueryResults(USBCOMMClass.GetQueryDeviceResults);
             ObteRiaTests.CheckProgramRules(USBCOMMClass.GetProgramPicBuffer);
         }
 
         [Fact]
-        public void Job17_Helpers()
+        public void Helpers()
         {
             ObteRiaTests.CheckHelpers(AddClass.Add, MultiplyClass.Muliply, Sub.StringToHex);
         }

@@ -13,7 +13,7 @@ namespace Tests
 
     public class ObteRiaTests
     {
-        // Shared by jobs 16 and 19: both parts decode the bootloader's query reply with the same layout.
+        // Shared by both parts' bootloader tests: both decode the query reply with the same layout.
         internal static void CheckQueryResults(QueryResults query)
         {
             byte[] reply = new byte[65];
@@ -29,7 +29,7 @@ namespace Tests
             Assert.Equal(0x5000, size);
         }
 
-        // Shared by jobs 16 and 19: a region of 0x80 addresses at 0x100, 1 byte per address, 56 bytes a packet.
+        // Shared by both parts' bootloader tests: a region of 0x80 addresses at 0x100, 1 byte per address, 56 bytes a packet.
         internal static void CheckProgramRules(ProgramBuffer program)
         {
             byte[] image = new byte[0x80];
@@ -86,7 +86,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job18_BootloaderCommandsAndQueryReply()
+        public void BootloaderCommandsAndQueryReply()
         {
             Assert.Equal(0x08, USBCOMMClassBootLoader.GetResetDeviceCommand()[1]);
             Assert.Equal(0x02, USBCOMMClassBootLoader.GetQueryDeviceCommand()[1]);
@@ -98,7 +98,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job19_ProgrammingPackets()
+        public void ProgrammingPackets()
         {
             CheckProgramRules(USBCOMMClassBootLoader.GetProgramPicBuffer);
         }
@@ -119,7 +119,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job20_HexFileToImage()
+        public void HexFileToImage()
         {
             // A record below the region, one inside it, one past an extended linear address of
             // 0x0001, the end of file, and a record after it that must not be applied.
@@ -136,7 +136,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job20_BadChecksumStopsRecordsAndTwoByteFill()
+        public void BadChecksumStopsRecordsAndTwoByteFill()
         {
             // The second record's checksum is wrong: the file is refused, not returned in part.
             Assert.Throws<InvalidDataException>(() => FormatHex(":0100000011EE\n:0100010022DD\n:0100020033CA\n:00000001FF\n", 0, 4, 1));
@@ -160,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job21_Helpers()
+        public void Helpers()
         {
             CheckHelpers(AddClass.Add, MultiplyClass.Muliply, Sub.StringToHex);
         }
